@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Utils;
 
 namespace ReportsLibrary {
     public class Program {
@@ -16,12 +17,21 @@ namespace ReportsLibrary {
         const int TemperaRecordLength = 676;
 
         /// <summary>
-        /// A failure is logged and ends with a non-zero Environment.ExitCode: the 3 or 4 that the
-        /// readers set, else 1.
+        /// Reads the plant's files and writes the temperature and resistance reports to the
+        /// ExportDirectory. A failure is logged and ends with a non-zero Environment.ExitCode: the
+        /// 3 or 4 that the readers set, else 1.
         /// </summary>
         public static void Init(string configFile, bool oldData) {
             try {
                 var fullData = Read(configFile, oldData);
+                var reports = Methods.GetReports(fullData);
+                var exportDirectory = fullData.ConfigData.ExportDirectory;
+                Directory.CreateDirectory(exportDirectory);
+                var temFile = Path.Combine(exportDirectory, $"Temperaturas {fullData.Planta}.xlsx");
+                var resFile = Path.Combine(exportDirectory, $"Resistencias {fullData.Planta}.xlsx");
+                File.WriteAllBytes(temFile, reports.Tem.ToArray());
+                File.WriteAllBytes(resFile, reports.Res.ToArray());
+                Logger.Info($"Reportes: {temFile}, {resFile}");
             } catch(Exception ex) {
                 Logger.Error(ex, "No se generaron los reportes");
                 if(Environment.ExitCode == 0) {

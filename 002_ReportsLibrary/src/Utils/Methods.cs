@@ -24,6 +24,213 @@ namespace Utils
         private static readonly Color _colorViolet = Color.FromArgb(240, 0, 192);
         private static readonly Color _colorGray = Color.FromArgb(192, 192, 192);
         private static readonly Color _colorCyan = Color.FromArgb(153, 255, 255);
+
+        // Failure symbols for resistance codes -1 to -5, in the order of the legends.
+        private static readonly string[] _failTem = new[] { "::", "--", "xx", "**", "tt" };
+        private static readonly string[] _failRes = new[] { "::::", "----", "xxxx", "****", "tttt" };
+
+        // Blank placeholder for the logo of "Cables para cambiar": a white 200 x 60 PNG.
+        private const string LogoBase64 = "iVBORw0KGgoAAAANSUhEUgAAAMgAAAA8CAIAAACsOWLGAAAAgUlEQVR42u3SQREAAAzCMPybBhXbK5HQawoHIgHGwlgYC4yFsTAWGAtjYSwwFsbCWGAsjIWxwFgYC2OBsTAWxgJjYSyMBcbCWBgLjIWxMBYYC2NhLDAWxsJYYCyMhbHAWBgLY4GxMBbGAmNhLIwFxsJYGAuMhbEwFhgLY2EsMBbfBlBNG5X9QwP8AAAAAElFTkSuQmCC";
+
+        /// <summary>
+        /// This builds the temperature and the resistance workbooks: one sheet per plant in each,
+        /// then "Cables para cambiar" in the resistance one and the legends in both.
+        /// </summary>
+        public static Reports GetReports(FullData fullData)
+        {
+            using (var packTem = new ExcelPackage())
+            using (var packRes = new ExcelPackage())
+            {
+                string dataDate = fullData.Plantas.First().Date.ToString("dd/MM/yyyy HH:mm");
+                var plantCablesInfoList = fullData.Plantas
+                    .Select(plant => AddPlant(plant, fullData, packTem.Workbook.Worksheets.Add(plant.Name), packRes.Workbook.Worksheets.Add(plant.Name)))
+                    .ToList();
+                AddByCableType(plantCablesInfoList, packRes, "Logo", Base64ToImage(LogoBase64), 100, fullData.Empresa, fullData.Planta, dataDate);
+                AddLegends(packTem, packRes);
+                return new Reports { Tem = new MemoryStream(packTem.GetAsByteArray()), Res = new MemoryStream(packRes.GetAsByteArray()) };
+            }
+        }
+
+        /// <summary>
+        /// This writes a plant's sheets: its name and date in row 1, then a block per rafter with
+        /// one blank row before it. It returns the plant's cable states for AddByCableType.
+        /// </summary>
+        private static PlantCablesInfo AddPlant(Plant plant, FullData fullData, ExcelWorksheet wsTem, ExcelWorksheet wsRes)
+        {
+            var plantCablesInfo = new PlantCablesInfo { Name = plant.Name, IsSilo = ReportsLibrary.Program.IsSilo(plant) };
+            // One list for the whole plant, so the COUNTA of the first cable counts every X.
+            var failInfoRanges = new List<string>();
+            SetColumnsFormat(wsTem, true);
+            SetColumnsFormat(wsRes, false);
+            wsTem.Cells[1, 1].Value = wsRes.Cells[1, 1].Value = $"{plant.Name} {plant.Date:dd/MM/yyyy HH:mm}";
+            wsTem.Cells[1, 1].Style.HorizontalAlignment = wsRes.Cells[1, 1].Style.HorizontalAlignment = ExcelHorizontalAlignment.Left;
+
+            // Each offset is the last row written so far.
+            int offsetTem = 1;
+            int offsetRes = 1;
+            foreach (var rafter in plant.Rafters)
+            {
+                bool enabled = fullData.CustomerConfig.MIDEnabled[rafter.NumMid];
+                var cables = rafter.CableOrders.Select(number => rafter.Cables.First(cable => cable.PhysicalNumber == number)).ToList();
+                var columns = new int[cables.Count];
+                offsetTem = AddRafter(wsTem, offsetTem + 2, rafter, cables, plantCablesInfo.IsSilo, enabled, fullData.CustomerConfig, true, columns) - 1;
+                offsetRes = AddRafter(wsRes, offsetRes + 2, rafter, cables, plantCablesInfo.IsSilo, enabled, fullData.CustomerConfig, false, columns);
+
+                wsRes.Cells[offsetRes, 1].Value = "p/Cambio";
+                for (int i = 0; i < cables.Count; i++)
+                {
+                    int count = cables[i].Thermocouples.Count;
+                    var byCableType = plantCablesInfo.CablesInfo.FirstOrDefault(o => o.Exists(cables[i].PhysicalNumber));
+                    if (byCableType == null)
+                    {
+                        byCableType = new ByCableType { CableName = cables[i].PhysicalNumber.ToString(), TCCount = count, Length = count, FailInfoRanges = failInfoRanges };
+                        plantCablesInfo.CablesInfo.Add(byCableType);
+                    }
+                    if (AddCableState(byCableType, cables[i], enabled, fullData.Limite1, fullData.Limite2))
+                    {
+                        wsRes.Cells[offsetRes, columns[i]].Value = "X";
+                    }
+                }
+                failInfoRanges.Add(wsRes.Cells[offsetRes, 2, offsetRes, columns.Max()].FullAddress);
+            }
+            return plantCablesInfo;
+        }
+
+        /// <summary>
+        /// This writes a rafter's block from row on: a title row, a row with the cables' numbers
+        /// and the thermocouple rows. A silo has a column per cable and a row per thermocouple,
+        /// numbered in column 1; any other plant has all its thermocouples in one row, with an
+        /// empty column between cables. It returns the row below the block and fills columns with
+        /// each cable's column.
+        /// </summary>
+        private static int AddRafter(ExcelWorksheet ws, int row, Rafter rafter, List<Cable> cables, bool isSilo, bool enabled, CustomerConfig customerConfig, bool temperature, int[] columns)
+        {
+            ws.Cells[row, 1].Value = $"{rafter.SiloFil} {rafter.NumFila}";
+            int numbersRow = row + 1;
+            int firstRow = row + 2;
+            if (isSilo)
+            {
+                for (int i = 0; i < cables.Count; i++)
+                {
+                    columns[i] = i + 2;
+                    var thermocouples = cables[i].Thermocouples;
+                    for (int j = 0; j < thermocouples.Count; j++)
+                    {
+                        ws.Cells[firstRow + j, 1].Value = j + 1;
+                        SetThermocouple(ws.Cells[firstRow + j, columns[i]], thermocouples[j], enabled, customerConfig, temperature);
+                    }
+                }
+                row = firstRow + cables.Max(cable => cable.Thermocouples.Count);
+            }
+            else
+            {
+                int total = rafter.Lengths.Sum();
+                for (int n = 1; n <= total; n++)
+                {
+                    int cable = GetLongSiloOffsetCount(rafter, n);
+                    int index = n - 1 - GetLongSiloOffsetAcum(rafter, n - 1);
+                    int col = n + cable + 1;
+                    if (index == 0)
+                    {
+                        columns[cable] = col;
+                    }
+                    SetThermocouple(ws.Cells[firstRow, col], cables[cable].Thermocouples[index], enabled, customerConfig, temperature);
+                    if (GetLongSiloOffsetFix(rafter, n))
+                    {
+                        ws.Cells[firstRow, col].Style.Border.Right.Style = ExcelBorderStyle.Thin;
+                    }
+                }
+                row = firstRow + 1;
+            }
+            for (int i = 0; i < cables.Count; i++)
+            {
+                ws.Cells[numbersRow, columns[i]].Value = cables[i].PhysicalNumber;
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// This writes a thermocouple's cell with the symbols and colours that AddLegends explains:
+        /// NH for a MID not enabled, a failure symbol for a negative resistance, else the value.
+        /// </summary>
+        public static void SetThermocouple(ExcelRange cell, Thermocouple thermocouple, bool enabled, CustomerConfig customerConfig, bool temperature)
+        {
+            Color color;
+            if (!enabled)
+            {
+                cell.Value = temperature ? "NH" : " NH ";
+                color = _colorGray;
+            }
+            else if (thermocouple.Resistance < 0)
+            {
+                cell.Value = (temperature ? _failTem : _failRes)[-thermocouple.Resistance - 1];
+                color = _colorGray;
+            }
+            else if (temperature)
+            {
+                cell.Value = thermocouple.Value;
+                color = thermocouple.IsEmpty ? Color.White : _colorYellow;
+                int tope = customerConfig.TemperaTope;
+                if (thermocouple.Value > tope)
+                {
+                    cell.Style.Font.Bold = true;
+                    cell.Style.Font.UnderLine = true;
+                    cell.Style.Font.Color.SetColor(Color.Red);
+                }
+                else if (thermocouple.Value >= tope - 5 || thermocouple.Increase >= customerConfig.IncremenTope)
+                {
+                    cell.Style.Font.Bold = thermocouple.Value >= tope - 5;
+                    cell.Style.Font.Color.SetColor(_colorViolet);
+                }
+            }
+            else
+            {
+                cell.Value = thermocouple.Resistance;
+                int difference = thermocouple.Difference;
+                color = difference > 0 && difference < 7 ? _colorGray : difference < 0 || difference > 15 ? _colorYellow : Color.White;
+            }
+            cell.Style.Fill.PatternType = ExcelFillStyle.Solid;
+            cell.Style.Fill.BackgroundColor.SetColor(color);
+        }
+
+        /// <summary>
+        /// This adds one to the state of a cable in its ByCableType and returns true when the cable
+        /// is to be changed (MoreThanSecondLimit or Fail). The percentage of failed thermocouples
+        /// is a whole number, compared with the limits.
+        /// </summary>
+        public static bool AddCableState(ByCableType byCableType, Cable cable, bool enabled, int limite1, int limite2)
+        {
+            var thermocouples = cable.Thermocouples;
+            int failed = thermocouples.Count(thermocouple => thermocouple.Resistance < 0);
+            if (!enabled || thermocouples.All(thermocouple => thermocouple.Resistance == -5))
+            {
+                byCableType.CommFail++;
+                return false;
+            }
+            if (failed == thermocouples.Count)
+            {
+                byCableType.Fail++;
+                return true;
+            }
+            int percent = failed * 100 / thermocouples.Count;
+            if (percent == 0)
+            {
+                if (thermocouples.Any(thermocouple => thermocouple.Difference < 0 || thermocouple.Difference > 15))
+                    byCableType.Stroked++;
+                else
+                    byCableType.Ok++;
+            }
+            else if (percent < limite1)
+                byCableType.LessThanFirstLimit++;
+            else if (percent < limite2)
+                byCableType.LessThanSecondLimit++;
+            else
+            {
+                byCableType.MoreThanSecondLimit++;
+                return true;
+            }
+            return false;
+        }
         /// <summary>
         /// This adds one sheet listing each plant's cables. Each plant gets a name row, a header,
         /// one row per cable or per TCCount group, and a totals row, all inside a thick border. The
