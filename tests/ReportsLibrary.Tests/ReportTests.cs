@@ -127,8 +127,11 @@ namespace ReportsLibrary.Tests {
                 new PlantCablesInfo { Name = "Silos", IsSilo = true, CablesInfo = { cable("7", 8, 1), cable("4", 6, 2), cable("3", 8, 3), cable("5", 8, 4) } },
                 new PlantCablesInfo { Name = "Celdas", IsSilo = false, CablesInfo = { cable("7", 8, 1), cable("3", 8, 3) } }
             };
+            // A new Bitmap has no resolution under libgdiplus, and EPPlus loops on a picture of 0 dpi.
+            var logo = new Bitmap(20, 10);
+            logo.SetResolution(96, 96);
             using(var pack = new ExcelPackage()) {
-                Methods.AddByCableType(plants, pack, "Logo", new Bitmap(20, 10), 100, "Empresa", "Planta", "13/12/2026 08:00");
+                Methods.AddByCableType(plants, pack, "Logo", logo, 100, "Empresa", "Planta", "13/12/2026 08:00");
 
                 var ws = pack.Workbook.Worksheets["Cables para cambiar"];
                 // Silos: "3-7" sums cables 3, 5 and 7, then "4", then the totals of every cable.
