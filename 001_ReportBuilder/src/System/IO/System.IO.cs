@@ -23,6 +23,9 @@ namespace ReportBuilder.System.IO
                     }
                     collector.Add(C);
                 }
+                // The last segment has no delimiter after it; input that ends in one yields no empty string.
+                if (collector.Count > 0)
+                    yield return new String(collector.ToArray());
             }
      }
 }
