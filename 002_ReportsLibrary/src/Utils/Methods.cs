@@ -619,12 +619,9 @@ namespace Utils
         public static Image Base64ToImage(string base64String)
         {
             byte[] imageBytes = Convert.FromBase64String(base64String);
-            using (var ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
-            {
-                // The stream is disposed as soon as this returns. GDI+ can need the source stream
-                // for the image's lifetime, so later use of the returned Image may fail.
-                return Image.FromStream(ms, true);
-            }
+            // GDI+ can need the source stream for the image's lifetime, so it is left open.
+            var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
+            return Image.FromStream(ms, true);
         }        
 
         /// <summary>
