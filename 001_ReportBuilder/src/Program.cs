@@ -1,4 +1,5 @@
 using ReportsLibrary;
+using System.Linq;
 
 namespace ReportBuilder
 {
@@ -7,8 +8,8 @@ namespace ReportBuilder
         static void Main(string[] args)
         {
             // Only the exact lowercase "true" sets the flag; anything else means false.
-            if (args.Length == 1)
-                ReportsLibrary.Program.Init(args[0], false);
+            if (args.Length < 2)
+                ReportsLibrary.Program.Init(args.FirstOrDefault(), false);
             else
                 ReportsLibrary.Program.Init(args[0], args[1] == "true");
         }
