@@ -24,10 +24,10 @@ namespace ReportsLibrary {
             UltTc = reader.ReadInt16();
             TiMing = reader.ReadBytes(6);
             CantRemotosNAI = reader.ReadByte();
-            Circuito = new List<CirCuit>();
+            Circuito = new List<Circuit>();
             // There are always exactly four circuit records per panel, used or not.
             for(int i = 0; i < 4; i++) {
-                Circuito.Add(new CirCuit(reader));
+                Circuito.Add(new Circuit(reader));
             }
         }
         
@@ -41,7 +41,7 @@ namespace ReportsLibrary {
         public short UltTc { get; set;}
         public byte[] TiMing { get; set;}
         public byte CantRemotosNAI { get; set;}
-        public List<CirCuit> Circuito { get; set;}
+        public List<Circuit> Circuito { get; set;}
         public override string ToString() => string.Format("Enabled: {0} Puerto: {1} ({2}-{3}) ({4}-{5})", Enabled, Puerto, PrimFila, UltFila, PrimTc, UltTc);
     }
     

@@ -3,9 +3,9 @@ using System.IO;
 
 namespace ReportsLibrary {
     [Serializable]
-    public class CirCuit {
-        public CirCuit() { }
-        public CirCuit(BinaryReader reader) {
+    public class Circuit {
+        public Circuit() { }
+        public Circuit(BinaryReader reader) {
             PrimFila = reader.ReadInt16();
             UltFila = reader.ReadInt16();
             PrimTc = reader.ReadInt16();
