@@ -56,8 +56,8 @@ namespace ReportsLibrary {
                 // Width is in EMU, rounded to whole units: 1.5 pt becomes 19050 and 0.25 pt
                 // becomes 3175.
                 ln.Attributes.Append(doc.CreateAttribute("w")).Value
-                    = ((decimal)Math.Round(
-                        thickness.Value * 12700))
+                    = Math.Round(
+                        thickness.Value * 12700)
                         .ToString(CultureInfo.InvariantCulture); // A:1pt == 12700
                 // Round caps are only set when a width is given.
                 ln.Attributes.Append(doc.CreateAttribute("cap")).Value = "rnd";
@@ -115,8 +115,8 @@ namespace ReportsLibrary {
                 dLblTxPr.AppendChild(doc.CreateElement("a:lstStyle", aNS));
                 var dLblP = dLblTxPr.AppendChild(doc.CreateElement("a:p", aNS));
                 var dLblPPr = dLblP.AppendChild(doc.CreateElement("a:pPr", aNS));
-                var dLblDefrPT = dLblPPr.AppendChild(doc.CreateElement("a:defRPr", aNS));
-                var dLblFill = dLblDefrPT.AppendChild(doc.CreateElement("a:solidFill", aNS));
+                var dLblDefRPr = dLblPPr.AppendChild(doc.CreateElement("a:defRPr", aNS));
+                var dLblFill = dLblDefRPr.AppendChild(doc.CreateElement("a:solidFill", aNS));
                 var dLblSrgbClrT = dLblFill.AppendChild(doc.CreateElement("a:srgbClr", aNS));
                 dLblSrgbClrT.Attributes.Append(doc.CreateAttribute("val")).Value = "808080";
                 var dLblendParaRPr = dLblP.AppendChild(doc.CreateElement("a:endParaRPr", aNS));
