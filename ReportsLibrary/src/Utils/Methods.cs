@@ -667,13 +667,12 @@ namespace Utils
         }
 
         /// <summary>
-        /// This returns the summed length of the segments before index, not a count; the offset
-        /// variable is never returned. The boundary is exclusive, unlike GetLongSiloOffsetCount.
-        /// With Lengths {10, 10}, index 10 gives 10 and index 9 gives 0.
+        /// This returns the summed length of the segments before index, not a count. The boundary
+        /// is exclusive, unlike GetLongSiloOffsetCount. With Lengths {10, 10}, index 10 gives 10
+        /// and index 9 gives 0.
         /// </summary>
         public static int GetLongSiloOffsetAcum(Rafter rafter, int index)
         {
-            var offset = 0;
             var acum = 0;
             for (int i = 0; i < rafter.Lengths.Count; i++)
             {
@@ -684,7 +683,6 @@ namespace Utils
                 }
                 else
                 {
-                    offset++;
                     acum += length;
                     continue;
                 }
